@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Microsoft.Windows;
+using SilverlightHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DragDropManagerWithSample.Tests
+{
+    /// <summary>
+    /// Each test starts the sample in the plug-in host's stand-in and drives it with the pointer, as a user does.
+    /// </summary>
+    public class SampleTests
+    {
+        private static readonly string[] LeftAtStart = { "Item 1", "Item 2", "Item 3", "Item 4", "Item 5" };
+        private static readonly string[] RightAtStart = { "Item 6", "Item 7", "Item 8", "Item 9" };
+        private readonly PluginHost host = new PluginHost(typeof(App).Assembly);
+
+        private static FrameworkElement Page
+        {
+            get { return (FrameworkElement)Application.Current.RootVisual; }
+        }
+
+        private static string[] Items(string listName)
+        {
+            return ((ListBox)Page.FindName(listName)).Items.Cast<string>().ToArray();
+        }
+
+        private void Drag(double fromX, double fromY, double toX, double toY)
+        {
+            host.Down(fromX, fromY);
+            host.Move(fromX, fromY + 6);
+            host.Move(toX, toY);
+            host.Up(toX, toY);
+        }
+
+        [Fact]
+        public void StartShowsTheViewModelsItemsInBothLists()
+        {
+            Assert.Equal(string.Join(Environment.NewLine,
+                "MainPage 0,0 400x300",
+                "  Grid LayoutRoot 0,0 400x300",
+                "    ListBox uiLbx1 0,0 200x300",
+                "      StackPanel 0,0 200x300",
+                "        ListBoxItem 0,0 200x20 Item 1",
+                "        ListBoxItem 0,20 200x20 Item 2",
+                "        ListBoxItem 0,40 200x20 Item 3",
+                "        ListBoxItem 0,60 200x20 Item 4",
+                "        ListBoxItem 0,80 200x20 Item 5",
+                "    ListBox uiLbx2 200,0 200x300",
+                "      StackPanel 200,0 200x300",
+                "        ListBoxItem 200,0 200x20 Item 6",
+                "        ListBoxItem 200,20 200x20 Item 7",
+                "        ListBoxItem 200,40 200x20 Item 8",
+                "        ListBoxItem 200,60 200x20 Item 9",
+                "cursor: Arrow",
+                ""), host.Page());
+        }
+
+        [Fact]
+        public void AnUnhandledErrorIsReportedToThePageAndTheAppGoesOn()
+        {
+            ((UIElement)Page.FindName("uiLbx1")).AddHandler(UIElement.MouseLeftButtonDownEvent,
+                new MouseButtonEventHandler(delegate { throw new InvalidOperationException("Boom"); }));
+            TextWriter standardError = Console.Error;
+            StringWriter error = new StringWriter();
+            Console.SetError(error);
+            try
+            {
+                host.Down(50, 30);
+                host.Up(50, 30);
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
+            Drag(250, 30, 50, 200);
+
+            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application Boom", error.ToString());
+            Assert.Equal(LeftAtStart.Concat(new[] { "Item 7" }), Items("uiLbx1"));
+        }
+
+        [Fact]
+        public void HelperFindsPropertiesAndTheRootAndSeparatesAnElementFromItsParent()
+        {
+            Helper helper = Helper.Instance;
+            Assert.Equal("Lbx1Items", helper.FindPropertyInfo(Page.DataContext, "Lbx1Items").Name);
+            Assert.Null(helper.FindPropertyInfo(Page.DataContext, "NoSuchProperty"));
+            Assert.Same(Page, helper.GetTopContainer());
+
+            helper.SeperateFromParenUI((UIElement)Page.FindName("uiLbx2"));
+            Assert.DoesNotContain("uiLbx2", host.Page());
+            Image image = new Image();
+            ContentControl contentControl = new ContentControl { Content = image };
+            helper.SeperateFromParenUI(image);
+            Assert.Null(contentControl.Content);
+            ItemsControl itemsControl = new ItemsControl();
+            itemsControl.Items.Add(image);
+            helper.SeperateFromParenUI(image);
+            Assert.Empty(itemsControl.Items);
+        }
+    }
+}
