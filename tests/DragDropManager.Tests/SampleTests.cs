@@ -64,6 +64,48 @@ namespace DragDropManagerWithSample.Tests
         }
 
         [Fact]
+        public void DraggingAnItemOntoAnItemCopiesItBeforeThatItem()
+        {
+            host.Down(50, 30);
+            host.Move(50, 36);
+            host.Move(250, 30);
+            string whileDragging = host.Page();
+            host.Up(250, 30);
+
+            Assert.EndsWith("cursor: Hand" + Environment.NewLine + "popup: Image 260,40 200x20 of ListBoxItem 0,20 200x20 Item 2" + Environment.NewLine, whileDragging);
+            Assert.Equal(new[] { "Item 6", "Item 2", "Item 7", "Item 8", "Item 9" }, Items("uiLbx2"));
+            Assert.Equal(LeftAtStart, Items("uiLbx1"));
+            Assert.EndsWith("cursor: Arrow" + Environment.NewLine, host.Page());
+        }
+
+        [Fact]
+        public void DroppingOnAListsEmptyAreaAddsTheCopyAtItsEnd()
+        {
+            Drag(50, 10, 250, 200);
+            Drag(50, 50, 50, 200);
+
+            Assert.Equal(RightAtStart.Concat(new[] { "Item 1" }), Items("uiLbx2"));
+            Assert.Equal(LeftAtStart.Concat(new[] { "Item 3" }), Items("uiLbx1"));
+        }
+
+        [Fact]
+        public void MistakesAddNothingAndLeaveNoDragBehind()
+        {
+            Drag(50, 200, 250, 30);
+            Drag(50, 30, 450, 30);
+            Assert.False(DragDrop.IsDragInProgress);
+            host.Down(250, 30);
+            host.Up(250, 30);
+            host.Move(250, 60);
+
+            Assert.EndsWith("cursor: Arrow" + Environment.NewLine, host.Page());
+            Assert.Equal(LeftAtStart, Items("uiLbx1"));
+            Assert.Equal(RightAtStart, Items("uiLbx2"));
+            Drag(50, 30, 250, 30);
+            Assert.Equal(new[] { "Item 6", "Item 2", "Item 7", "Item 8", "Item 9" }, Items("uiLbx2"));
+        }
+
+        [Fact]
         public void AnUnhandledErrorIsReportedToThePageAndTheAppGoesOn()
         {
             ((UIElement)Page.FindName("uiLbx1")).AddHandler(UIElement.MouseLeftButtonDownEvent,
@@ -87,6 +129,38 @@ namespace DragDropManagerWithSample.Tests
         }
 
         [Fact]
+        public void AnAdvisorSetBackToNullUnwiresItsElement()
+        {
+            UIElement left = (UIElement)Page.FindName("uiLbx1");
+            UIElement right = (UIElement)Page.FindName("uiLbx2");
+            IDropTargetInterface rightAdvisor = DragDropManager.GetDropTargetInterface(right);
+            DragDropManager.SetDragSourceAdvisor(left, null);
+            DragDropManager.SetDropTargetAdvisor(right, null);
+
+            Drag(50, 30, 250, 30);
+            Drag(250, 30, 250, 200);
+            Assert.Null(DragDropManager.GetDragSourceInterface(left));
+            Assert.Equal(RightAtStart, Items("uiLbx2"));
+
+            DragDropManager.SetDropTargetAdvisor(right, rightAdvisor);
+            Drag(250, 30, 250, 200);
+            Assert.Same(rightAdvisor, DragDropManager.GetDropTargetInterface(right));
+            Assert.Equal(RightAtStart.Concat(new[] { "Item 7" }), Items("uiLbx2"));
+        }
+
+        [Fact]
+        public void AMoveThatTheTargetTookRemovesTheItemFromItsSource()
+        {
+            UIElement left = (UIElement)Page.FindName("uiLbx1");
+            DragDropManager.SetDragSourceAdvisor(left, new MovingAdvisor(DragDropManager.GetDragSourceInterface(left)));
+
+            Drag(50, 30, 250, 30);
+
+            Assert.Equal(new[] { "Item 1", "Item 3", "Item 4", "Item 5" }, Items("uiLbx1"));
+            Assert.Equal(new[] { "Item 6", "Item 2", "Item 7", "Item 8", "Item 9" }, Items("uiLbx2"));
+        }
+
+        [Fact]
         public void HelperFindsPropertiesAndTheRootAndSeparatesAnElementFromItsParent()
         {
             Helper helper = Helper.Instance;
@@ -104,6 +178,49 @@ namespace DragDropManagerWithSample.Tests
             itemsControl.Items.Add(image);
             helper.SeperateFromParenUI(image);
             Assert.Empty(itemsControl.Items);
+        }
+
+        /// <summary>
+        /// A library caller's advisor that offers Move and hands the rest to the sample's advisor.
+        /// </summary>
+        private sealed class MovingAdvisor : IDragSourceInterface
+        {
+            private readonly IDragSourceInterface advisor;
+
+            public MovingAdvisor(IDragSourceInterface advisor)
+            {
+                this.advisor = advisor;
+            }
+
+            public FrameworkElement GetElementToDragFrom()
+            {
+                return advisor.GetElementToDragFrom();
+            }
+
+            public Image GetVisualBrushToShow(MouseEventArgs e)
+            {
+                return advisor.GetVisualBrushToShow(e);
+            }
+
+            public Dictionary<string, object> GetDataToDrag(Dictionary<string, object> dataDraggedDictionary, MouseEventArgs e)
+            {
+                return advisor.GetDataToDrag(dataDraggedDictionary, e);
+            }
+
+            public FrameworkElement GetElementToDrag()
+            {
+                return advisor.GetElementToDrag();
+            }
+
+            public DragDropEffects GetDragDropEffects()
+            {
+                return DragDropEffects.Move;
+            }
+
+            public void RemoveDraggedElement(FrameworkElement feBeingDragged, object sender, Microsoft.Windows.DragEventArgs e)
+            {
+                advisor.RemoveDraggedElement(feBeingDragged, sender, e);
+            }
         }
     }
 }
