@@ -137,9 +137,10 @@ namespace DragDropManagerWithSample.Tests
             DragDropManager.SetDragSourceAdvisor(left, null);
             DragDropManager.SetDropTargetAdvisor(right, null);
 
-            Drag(50, 30, 250, 30);
+            Drag(50, 30, 50, 200);
             Drag(250, 30, 250, 200);
             Assert.Null(DragDropManager.GetDragSourceInterface(left));
+            Assert.Equal(LeftAtStart, Items("uiLbx1"));
             Assert.Equal(RightAtStart, Items("uiLbx2"));
 
             DragDropManager.SetDropTargetAdvisor(right, rightAdvisor);
