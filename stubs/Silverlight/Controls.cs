@@ -153,13 +153,20 @@ namespace System.Windows.Controls
     public class ItemsControl : Control
     {
         private IEnumerable itemsSource;
+        private bool copyingItemsSource;
         internal readonly Panel ItemsHost = new StackPanel();
 
         public ItemsControl()
         {
             Adopt(null, ItemsHost);
             Items = new ItemCollection();
-            Items.CollectionChanged += delegate { GenerateContainers(); };
+            Items.CollectionChanged += delegate
+            {
+                if (!copyingItemsSource)
+                {
+                    GenerateContainers();
+                }
+            };
         }
 
         public ItemCollection Items { get; private set; }
@@ -184,11 +191,14 @@ namespace System.Windows.Controls
 
         private void ItemsSource_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            copyingItemsSource = true;
             Items.Clear();
             foreach (object item in itemsSource ?? new object[0])
             {
                 Items.Add(item);
             }
+            copyingItemsSource = false;
+            GenerateContainers();
         }
 
         internal virtual UIElement GetContainerForItem(object item)
