@@ -239,7 +239,7 @@ namespace DragDropManagerWithSample
         private static void DropTarget_DragOver(object sender, Microsoft.Windows.DragEventArgs e)
         {
             IDropTargetInterface dropTargetAdvisor = GetDropTargetInterface(sender as DependencyObject);
-            if (!dropTargetAdvisor.CanDrop(e.Data))
+            if (dropTargetAdvisor.CanDrop(e.Data))
                 dropTargetAdvisor.GiveFeedBackOnDragOver(sender as FrameworkElement, draggedElement, e.Data, e.Effects);
         }
 

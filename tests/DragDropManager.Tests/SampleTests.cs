@@ -150,13 +150,18 @@ namespace DragDropManagerWithSample.Tests
         }
 
         [Fact]
-        public void AMoveThatTheTargetTookRemovesTheItemFromItsSource()
+        public void ATargetThatCanDropGetsFeedbackAndAMoveItTookRemovesTheItemFromItsSource()
         {
             UIElement left = (UIElement)Page.FindName("uiLbx1");
+            UIElement right = (UIElement)Page.FindName("uiLbx2");
             DragDropManager.SetDragSourceAdvisor(left, new MovingAdvisor(DragDropManager.GetDragSourceInterface(left)));
+            FeedbackAdvisor feedback = new FeedbackAdvisor(DragDropManager.GetDropTargetInterface(right));
+            DragDropManager.SetDropTargetAdvisor(right, null);
+            DragDropManager.SetDropTargetAdvisor(right, feedback);
 
             Drag(50, 30, 250, 30);
 
+            Assert.Same(right, feedback.DropTarget);
             Assert.Equal(new[] { "Item 1", "Item 3", "Item 4", "Item 5" }, Items("uiLbx1"));
             Assert.Equal(new[] { "Item 6", "Item 2", "Item 7", "Item 8", "Item 9" }, Items("uiLbx2"));
         }
@@ -221,6 +226,41 @@ namespace DragDropManagerWithSample.Tests
             public void RemoveDraggedElement(FrameworkElement feBeingDragged, object sender, Microsoft.Windows.DragEventArgs e)
             {
                 advisor.RemoveDraggedElement(feBeingDragged, sender, e);
+            }
+        }
+
+        /// <summary>
+        /// A library caller's drop advisor that notes where it was given feedback and hands the rest to the sample's advisor.
+        /// </summary>
+        private sealed class FeedbackAdvisor : IDropTargetInterface
+        {
+            private readonly IDropTargetInterface advisor;
+
+            public FeedbackAdvisor(IDropTargetInterface advisor)
+            {
+                this.advisor = advisor;
+            }
+
+            public FrameworkElement DropTarget { get; private set; }
+
+            public bool CanDrop(object draggedData)
+            {
+                return advisor.CanDrop(draggedData);
+            }
+
+            public bool ElementDropped(FrameworkElement dropTarget, Microsoft.Windows.DragEventArgs e)
+            {
+                return advisor.ElementDropped(dropTarget, e);
+            }
+
+            public void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedELement, object data, DragDropEffects effects)
+            {
+                DropTarget = dropTarget;
+            }
+
+            public void ClearFeedBack()
+            {
+                advisor.ClearFeedBack();
             }
         }
     }
