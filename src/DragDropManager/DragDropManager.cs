@@ -153,8 +153,7 @@ namespace DragDropManagerWithSample
                     object myData = (dragAdvisor.GetDataToDrag(dataDraggedDictionary, e) ??
                                      new Dictionary<string, object>() { { "DataContext", draggedElement.DataContext } });
                     FrameworkElement elementToDrag = dragAdvisor.GetElementToDrag() ?? draggedElement;
-                    DragDropEffects de = dragAdvisor.GetDragDropEffects();
-                    DragDropEffects allowedEffects = de;
+                    DragDropEffects allowedEffects = dragAdvisor.GetDragDropEffects();
                     DragDrop.DoDragDrop(elementToDrag, myData, allowedEffects, DragDropKeyStates.LeftMouseButton);
                 }
                 catch (Exception ex)

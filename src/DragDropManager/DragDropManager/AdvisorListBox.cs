@@ -76,8 +76,7 @@ namespace DragDropManagerWithSample
                 if (!double.IsNaN(p.X) && !double.IsNaN(p.Y))
                 {
                     FrameworkElement topMostContainer = Helper.Instance.GetTopContainer();
-                    IEnumerable<UIElement> r = VisualTreeHelper.FindElementsInHostCoordinates(p, topMostContainer);
-                    return r.Contains(element);
+                    return VisualTreeHelper.FindElementsInHostCoordinates(p, topMostContainer).Contains(element);
                 }
 
                 return false;

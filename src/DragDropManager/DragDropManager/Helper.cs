@@ -33,8 +33,7 @@ namespace DragDropManagerWithSample
             try
             {
                 PropertyInfo[] objectInstanceProperties = objectInstance.GetType().GetProperties();
-                PropertyInfo x = (from s in objectInstanceProperties where s.Name == propertyName select s).First<PropertyInfo>();
-                return (x);
+                return (from s in objectInstanceProperties where s.Name == propertyName select s).First<PropertyInfo>();
             }
             catch (Exception)
             {
