@@ -262,8 +262,8 @@ namespace DragDropManagerWithSample
             Point mousePos = e.GetPosition(sender as UIElement);
             if (dragdropWindow != null && dragdropWindow.IsOpen)
             {
-                dragdropWindow.VerticalOffset += mousePos.Y + 10; ;
-                dragdropWindow.HorizontalOffset += mousePos.X + 10; ;
+                dragdropWindow.VerticalOffset += mousePos.Y + 10;
+                dragdropWindow.HorizontalOffset += mousePos.X + 10;
             }
         }
         private static void TopContainer_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -279,8 +279,8 @@ namespace DragDropManagerWithSample
 
                 if (dragdropWindow != null && dragdropWindow.IsOpen)
                 {
-                    dragdropWindow.VerticalOffset = mousePos.Y + 10; ;
-                    dragdropWindow.HorizontalOffset = mousePos.X + 10; ;
+                    dragdropWindow.VerticalOffset = mousePos.Y + 10;
+                    dragdropWindow.HorizontalOffset = mousePos.X + 10;
                 }
             }
         }
@@ -314,7 +314,7 @@ namespace DragDropManagerWithSample
         /// <param name="elementBeingDragged">Object representing the element on which mouse down was raised and subsequantly mouse was moved</param>
         private static void CreateDragDropWindow(MouseEventArgs e, FrameworkElement elementBeingDragged)
         {
-            if (dragdropWindow == null && draggedElement != null && draggedElement != null)
+            if (dragdropWindow == null && draggedElement != null)
             {
                 dragdropWindow = new Popup();
                 dragdropWindow.Height = draggedElement.ActualHeight;
