@@ -31,9 +31,9 @@ namespace DragDropManagerWithSample
                                                 typeof(IDragSourceInterface),
                                                 typeof(DragDropManager), new PropertyMetadata(OnDragSourceAdvisorChanged));
 
-        public static void SetDragSourceAdvisor(DependencyObject depObj, IDragSourceInterface iSet)
+        public static void SetDragSourceAdvisor(DependencyObject depObj, IDragSourceInterface advisor)
         {
-            depObj.SetValue(DragSourceAdvisorProperty, iSet);
+            depObj.SetValue(DragSourceAdvisorProperty, advisor);
         }
 
         public static readonly DependencyProperty DropTargetAdvisorProperty =
@@ -41,9 +41,9 @@ namespace DragDropManagerWithSample
                                                typeof(IDropTargetInterface),
                                                typeof(DragDropManager), new PropertyMetadata(OnDropTargetAdvisorChanged));
 
-        public static void SetDropTargetAdvisor(DependencyObject depObj, IDropTargetInterface iSet)
+        public static void SetDropTargetAdvisor(DependencyObject depObj, IDropTargetInterface advisor)
         {
-            depObj.SetValue(DropTargetAdvisorProperty, iSet);
+            depObj.SetValue(DropTargetAdvisorProperty, advisor);
         }
 
         public static IDragSourceInterface GetDragSourceInterface(DependencyObject depObj)

@@ -20,7 +20,7 @@ namespace DragDropManagerWithSample
     {
         bool CanDrop(object draggedData);
         bool ElementDropped(FrameworkElement dropTarget, Microsoft.Windows.DragEventArgs e);
-        void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedELement, object data, DragDropEffects effects);
+        void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedElement, object data, DragDropEffects effects);
         void ClearFeedBack();
     }
 }

@@ -37,7 +37,7 @@ namespace DragDropManagerWithSample
             Lbx2Items.Add("Item 9");
         }
 
-        internal void AddNewItem(int p, AddObjectItemArgs e)
+        internal void AddNewItem(int listIndex, AddObjectItemArgs e)
         {
             Dictionary<string, object> data = e.ItemToAdd;
             object obj = null;
@@ -48,7 +48,7 @@ namespace DragDropManagerWithSample
 
             if (obj is string)
             {
-                switch (p)
+                switch (listIndex)
                 {
                     case 0:
                         Lbx1Items.Insert(e.Index, obj as string);
@@ -62,11 +62,11 @@ namespace DragDropManagerWithSample
             }
         }
 
-        internal void RemoveItem(int p, RemoveObjectItemArgs e)
+        internal void RemoveItem(int listIndex, RemoveObjectItemArgs e)
         {
             if (e.ItemToRemove is string)
             {
-                switch (p)
+                switch (listIndex)
                 {
                     case 0:
                         Lbx1Items.Remove(e.ItemToRemove as string);

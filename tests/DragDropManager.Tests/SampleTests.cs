@@ -253,7 +253,7 @@ namespace DragDropManagerWithSample.Tests
                 return advisor.ElementDropped(dropTarget, e);
             }
 
-            public void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedELement, object data, DragDropEffects effects)
+            public void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedElement, object data, DragDropEffects effects)
             {
                 DropTarget = dropTarget;
             }

@@ -169,7 +169,7 @@ namespace DragDropManagerWithSample
             return handled;
         }
 
-        public void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement droppedELement,
+        public void GiveFeedBackOnDragOver(FrameworkElement dropTarget, FrameworkElement draggedElement,
             object data, DragDropEffects effects)
         {
             // do nothing
