@@ -15,8 +15,9 @@ namespace System.Windows
     {
         internal static void Load(object component, Uri resourceLocator)
         {
+            const string marker = ";component/";
             string path = resourceLocator.OriginalString;
-            using (Stream stream = component.GetType().Assembly.GetManifestResourceStream(path.Substring(path.IndexOf(";component/") + 11)))
+            using (Stream stream = component.GetType().Assembly.GetManifestResourceStream(path.Substring(path.IndexOf(marker) + marker.Length)))
             {
                 Fill(component, XElement.Load(stream));
             }
